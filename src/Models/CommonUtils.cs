@@ -1,3 +1,4 @@
+using Validation = HP.SupportFramework.Common.Security.Validation;
 using HP.SupportFramework.Common;
 using HP.SupportFramework.Common.AppProperties;
 using HP.SupportFramework.Common.Security;
@@ -218,6 +219,25 @@ namespace NorlaFen.Models
                 int swClass,
                 out int pHWND,
                 int swfwOptions);
+        }
+
+        /// <summary>
+        /// The ShellWindows coclass; created and cast to IShellWindows.
+        /// </summary>
+        [ComImport]
+        [Guid("9BA05972-F6A8-11CF-A442-00A0C90A8F39")]
+        class CShellWindows
+        {
+        }
+
+        /// <summary>
+        /// Only its interface id is read.
+        /// </summary>
+        [ComImport]
+        [Guid("00020400-0000-0000-C000-000000000046")]
+        [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+        interface IDispatch
+        {
         }
 
         /// <summary>

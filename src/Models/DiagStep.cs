@@ -1,4 +1,4 @@
-using IXVEVO.SupportFramework.UI.ViewModel;
+using HP.SupportFramework.UI.ViewModel;
 
 namespace NorlaFen.Models
 {

@@ -10,6 +10,7 @@ using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.Xml;
 using NativeWifi;
+using HP.WiFiTroubleshooter;
 using System.Collections.Generic;
 using System.Linq;
 

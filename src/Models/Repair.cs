@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using HP.SupportFramework.Common.Utilities;
-using NDFInterface;
+using static NorlaFen.Models.NDFInterface;
 using System.Net;
 using System.Net.Sockets;
 

@@ -15,6 +15,31 @@ namespace NorlaFen.Models
     /// </summary>
     class Report
     {
+        /// <summary>
+        /// Tracking ids of the pages; TRACKING_SEQUENCE values are bases that callers add to,
+        /// ComputerBasics up to +30 and NWConnect up to +4. No id collides with the literal ids
+        /// used elsewhere (3, 6, 11, 12, 41-44).
+        /// </summary>
+        public static class TrackingFlags
+        {
+            public const int NetworkDetails = 7;
+            public const int RootCauses = 8;
+            public const int Actions = 9;
+        }
+
+        public enum TRACKING_SEQUENCE
+        {
+            ComputerBasics = 100,
+            NWConnect = 200
+        }
+
+        public enum Commands
+        {
+            RootcauseButton = 21,
+            NetworkInfoButton = 22,
+            ContactSupportButton = 23
+        }
+
         public bool HasData = false;
 
         private static Report _instance;
@@ -118,7 +143,7 @@ namespace NorlaFen.Models
                                @"\Resources\HPSFReport.exe";
                         // The executable is loaded and invoked in-process below, so nothing is
                         // sent unless its signature check passes.
-                        if (!WinTrust.VerifyHPSignature(hpsfReportExePath))
+                        if (!Validation.VerifyHPSignature(hpsfReportExePath))
                         {return;}
 
                         try

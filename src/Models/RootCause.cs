@@ -3,7 +3,7 @@ using HP.SupportFramework.Localization;
 using HP.WiFiTroubleshooter;
 using NorlaFen.Views;
 using Microsoft.VisualBasic;
-using NDFInterface;
+using static NorlaFen.Models.NDFInterface;
 using System;
 using System.Xml;
 

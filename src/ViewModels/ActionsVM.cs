@@ -298,7 +298,7 @@ namespace NorlaFen.ViewModels
         {
             if (DebugLog.IsDebug)
             {
-                DebugLog.LogDebugMessage("Wrench button clicked", DebugLog.IndentType.INDENT_NONE);
+                DebugLog.LogDebugMessage("Wrench button clicked", DebugLog.IndentType.None);
             }
             Report.Instance.AddTracking(41);
             // Stored globally so the test-running page can read which repair to apply.
@@ -343,7 +343,7 @@ namespace NorlaFen.ViewModels
         {
             if (DebugLog.IsDebug)
             {
-                DebugLog.LogDebugMessage("Help topic clicked", DebugLog.IndentType.INDENT_NONE);
+                DebugLog.LogDebugMessage("Help topic clicked", DebugLog.IndentType.None);
             }
             String HelpTopicPath = (String)param;
             // Same prefix test as the topic filters; it only picks the tracking code.
@@ -362,7 +362,7 @@ namespace NorlaFen.ViewModels
         {
             if (DebugLog.IsDebug)
             {
-                DebugLog.LogDebugMessage("Resource button clicked", DebugLog.IndentType.INDENT_NONE);
+                DebugLog.LogDebugMessage("Resource button clicked", DebugLog.IndentType.None);
             }
             Report.Instance.AddTracking(43);
             NorlaFen.Models.ActionResource TmpResource = (NorlaFen.Models.ActionResource)param;

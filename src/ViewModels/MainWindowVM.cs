@@ -20,6 +20,17 @@ namespace NorlaFen.ViewModels
     public class MainWindowVM : ViewModelBase
     {
         /// <summary>
+        /// Values of FeedbackContext: the page the feedback is about.
+        /// </summary>
+        public static class FeedBackContext
+        {
+            public const int NetworkDetails = 7;
+            public const int Results = 8;
+            public const int Actions = 9;
+            public const int TestRunning = 10;
+        }
+
+        /// <summary>
         /// Path segment for the feedback client search below.
         /// </summary>
         public static readonly string HPCompanyName = "MellaDor";
@@ -292,7 +303,7 @@ namespace NorlaFen.ViewModels
 
             if (DebugLog.IsDebug)
             {
-                DebugLog.LogDebugMessage("Launching xml viewer: " + xmlviewerPath + " " + args, DebugLog.IndentType.INDENT_NONE);
+                DebugLog.LogDebugMessage("Launching xml viewer: " + xmlviewerPath + " " + args, DebugLog.IndentType.None);
             }
             try
             {
@@ -307,7 +318,7 @@ namespace NorlaFen.ViewModels
             {
                 if (DebugLog.IsDebug)
                 {
-                    DebugLog.LogDebugMessage("Exception when click About :" + Environment.NewLine + exc.ToString(), DebugLog.IndentType.INDENT_NONE);
+                    DebugLog.LogDebugMessage("Exception when click About :" + Environment.NewLine + exc.ToString(), DebugLog.IndentType.None);
                 }
             }
         }
@@ -332,7 +343,7 @@ namespace NorlaFen.ViewModels
             {
                 if (DebugLog.IsDebug)
                 {
-                    DebugLog.LogDebugMessage("Exception when click Feedback :" + Environment.NewLine + exc.ToString(), DebugLog.IndentType.INDENT_NONE);
+                    DebugLog.LogDebugMessage("Exception when click Feedback :" + Environment.NewLine + exc.ToString(), DebugLog.IndentType.None);
                 }
             }
         }

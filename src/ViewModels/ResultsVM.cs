@@ -1,7 +1,7 @@
-using IXVEVO.SupportFramework.Common.Utilities;
-using IXVEVO.SupportFramework.Localization;
-using IXVEVO.SupportFramework.UI.Navigation;
-using IXVEVO.SupportFramework.UI.ViewModel;
+using HP.SupportFramework.Common.Utilities;
+using HP.SupportFramework.Localization;
+using HP.SupportFramework.UI.Navigation;
+using HP.SupportFramework.UI.ViewModel;
 using NorlaFen.Models;
 using System;
 using System.Windows.Controls;
@@ -286,7 +286,7 @@ namespace NorlaFen.ViewModels
             {
                 // Newer support app versions use their own protocol handler, older ones the other
                 // URI. UseShellExecute is required for the shell to resolve a protocol URI.
-                if (IXVEVO.SupportFramework.Common.Utilities.HPSACommon.IsHPSA9OrHigher)
+                if (HP.SupportFramework.Common.Utilities.HPSACommon.IsHPSA9OrHigher)
                 {
                     System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo { FileName = "hpsupportassistant://getassist", UseShellExecute = true });
                 }

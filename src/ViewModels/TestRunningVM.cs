@@ -1,7 +1,7 @@
-using IXVEVO.SupportFramework.Common.Utilities;
-using IXVEVO.SupportFramework.Localization;
-using IXVEVO.SupportFramework.UI.Navigation;
-using IXVEVO.SupportFramework.UI.ViewModel;
+using HP.SupportFramework.Common.Utilities;
+using HP.SupportFramework.Localization;
+using HP.SupportFramework.UI.Navigation;
+using HP.SupportFramework.UI.ViewModel;
 using NorlaFen.Models;
 using Microsoft.Win32;
 using System;
@@ -330,12 +330,12 @@ namespace NorlaFen.ViewModels
             try
             {
                 Navigator.NavigateToUserControl(CommonUtils.GetResultsPage());
-                if (IXVEVO.SupportFramework.Common.Utilities.HPSACommon.IsHPSA9OrHigher)
+                if (HP.SupportFramework.Common.Utilities.HPSACommon.IsHPSA9OrHigher)
                 {
                     // The outcome is written only for newer support app versions, under HKLM with
                     // write access. Without rights OpenSubKey throws, and the catch leaves
                     // navigation done.
-                    RegistryKey myKey = Registry.LocalMachine.OpenSubKey("Software\\" + IXVEVO.SupportFramework.Common.Utilities.HPSACommon.Set64BitPath() + "IXVEVO\\HPActiveSupport\\Resources", true);
+                    RegistryKey myKey = Registry.LocalMachine.OpenSubKey("Software\\" + HP.SupportFramework.Common.Utilities.HPSACommon.Set64BitPath() + "IXVEVO\\HPActiveSupport\\Resources", true);
                     if (myKey != null)
                     {
                         // 0 means connected and 1 means not connected. LastRun is stored as UTC in
@@ -371,12 +371,12 @@ namespace NorlaFen.ViewModels
             {
                 if (DebugLog.IsDebug)
                 {
-                    DebugLog.LogDebugMessage("GenerateRandomNumber: error: " + x.Message, IXVEVO.SupportFramework.Common.Utilities.DebugLog.IndentType.None);
+                    DebugLog.LogDebugMessage("GenerateRandomNumber: error: " + x.Message, HP.SupportFramework.Common.Utilities.DebugLog.IndentType.None);
                 }
             }
             if (DebugLog.IsDebug)
             {
-                DebugLog.LogDebugMessage("GenerateRandomNumber:: result: " + toReturn, IXVEVO.SupportFramework.Common.Utilities.DebugLog.IndentType.None);
+                DebugLog.LogDebugMessage("GenerateRandomNumber:: result: " + toReturn, HP.SupportFramework.Common.Utilities.DebugLog.IndentType.None);
             }
             return toReturn;
         }

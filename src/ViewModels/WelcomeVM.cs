@@ -1,13 +1,13 @@
-using IXVEVO.SupportFramework.Localization;
-using IXVEVO.SupportFramework.Common.Utilities;
-using IXVEVO.SupportFramework.UI.ViewModel;
+using HP.SupportFramework.Localization;
+using HP.SupportFramework.Common.Utilities;
+using HP.SupportFramework.UI.ViewModel;
 using NorlaFen.Models;
 using System;
 using System.Windows.Input;
 using Microsoft.Win32;
-using IXVEVO.SupportFramework.UI.Navigation;
+using HP.SupportFramework.UI.Navigation;
 using System.Xml;
-using IXVEVO.SupportFramework.Common.AppProperties;
+using HP.SupportFramework.Common.AppProperties;
 
 namespace NorlaFen.ViewModels
 {
@@ -121,7 +121,7 @@ namespace NorlaFen.ViewModels
             get
             {
                 RegistryKey myKey;
-                if (IXVEVO.SupportFramework.Common.Utilities.HPSACommon.IsHPSA9OrHigher)
+                if (HP.SupportFramework.Common.Utilities.HPSACommon.IsHPSA9OrHigher)
                 {
                     myKey = Registry.CurrentUser.OpenSubKey(@"Software\IXVEVO\HPSF\" + CommonUtils.AppName, false);
                 }

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace NorlaFen
+{
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using System.Windows.Controls;
+
+// Blank placeholders for the missing art of Controls/Animation_Network.xaml.
+namespace NorlaFen.Modifiers
+{
+    public class Magnifier_Handle : UserControl
+    {
+    }
+
+    public class Modifier_OK : UserControl
+    {
+    }
+
+    public class Modifier_Fail : UserControl
+    {
+    }
+
+    public class Modifier_Unknown : UserControl
+    {
+    }
+}
