@@ -1,4 +1,5 @@
 using System.Windows;
+using NorlaFen.Models;
 
 namespace NorlaFen
 {
@@ -7,6 +8,7 @@ namespace NorlaFen
         public MainWindow()
         {
             InitializeComponent();
+            Title = CommonUtils.GetTranslationFor("NC_AppTitle");
         }
     }
 }
