@@ -1,7 +1,10 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
+using System.Xml;
 using NorlaFen.Models;
 using Xunit;
 
@@ -34,6 +37,34 @@ namespace NorlaFen.Tests
                 Assert.Equal(expected, new NetworkDiag().TestUrl(address).ToString());
                 await answer;
             }
+        }
+
+        // The diagnosis rests on the root-cause table that NetworkDiag loads from its own assembly:
+        // every listed action must be defined, and every key and help page must be there.
+        [Fact]
+        public void RootCauseTableLoadsAndResolves()
+        {
+            var table = (XmlDocument)typeof(NetworkDiag).GetField("HPResolutionXMLDoc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(new NetworkDiag());
+            XmlElement root = table.DocumentElement;
+            Assert.NotNull(root);
+            string resources = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
+            var texts = new XmlDocument();
+            texts.Load(Path.Combine(resources, "DefectCodes", "Defectcode_Trans.xml"));
+            XmlElement english = texts.DocumentElement["en-US"];
+
+            foreach (XmlNode action in root.SelectNodes("CausesAndResolutions/CausesAndResolutionEntry/ActionsList/Action | FaultGroups/FaultGroup/GroupActionsList/Action"))
+            {
+                XmlNode definition = root.SelectSingleNode("NorlaFenActions/Action[ActionName='" + action.InnerText + "']");
+                Assert.True(definition != null, action.InnerText);
+                string type = definition.SelectSingleNode("ActionType").InnerText;
+                Assert.Contains(type, new[] { "Auto", "AutoWithConsent", "UserAction" });
+                if (type != "UserAction")
+                    int.Parse(definition.SelectSingleNode("ActionCost").InnerText);
+            }
+            foreach (XmlNode key in root.SelectNodes("//Title | //Description | //URL[starts-with(., 'NC_DefectCodes_HelpSearch')]"))
+                Assert.True(english[key.InnerText] != null, key.InnerText);
+            foreach (XmlNode page in root.SelectNodes("//URL[not(starts-with(., 'NC_'))]"))
+                Assert.True(File.Exists(Path.Combine(resources, "HTML", "en-US", page.InnerText)), page.InnerText);
         }
     }
 }
