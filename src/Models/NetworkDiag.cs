@@ -128,6 +128,7 @@ namespace NorlaFen.Models
             try
             {
                 _mycomputer = new Microsoft.VisualBasic.Devices.Computer();
+                _mycomputer.Network.NetworkAvailabilityChanged += MyComputerNetwork_NetworkAvailabilityChanged;
             }
             catch (Exception ex)
             {
