@@ -1,6 +1,6 @@
+// Blank placeholders for the missing art of Controls/Animation_Network.xaml.
 using System.Windows.Controls;
 
-// Blank placeholders for the missing art of Controls/Animation_Network.xaml.
 namespace NorlaFen.Modifiers
 {
     public class Magnifier_Handle : UserControl
