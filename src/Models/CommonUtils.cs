@@ -624,11 +624,12 @@ namespace NorlaFen.Models
                 return "";
             }
             logPath += @"\NorlaFen.log";
+            System.IO.StreamWriter file = null;
             try
             {
                 // The flag is set straight after the file opens. If writing fails partway, later
                 // calls still append instead of overwriting.
-                var file = new System.IO.StreamWriter(logPath, static_LogDiagnosticData_appendToLog);
+                file = new System.IO.StreamWriter(logPath, static_LogDiagnosticData_appendToLog);
                 static_LogDiagnosticData_appendToLog = true;
                 int RootCauseCount = 0;
                 file.WriteLine("NorlaFen v" + Assembly.GetExecutingAssembly().GetName().Version.ToString() + " Diagnostic session log (" + DateAndTime.Now + ")" );
@@ -675,7 +676,7 @@ namespace NorlaFen.Models
                     // built by CreateTestRootCause always have an HPTitle.
                     if (rootCauseObj.HPTitle == null)
                     {
-                        file.WriteLine(RootCauseCount.ToString() + ". " + rootCauseObj.ndfRootCauseInfoObj.pwszDescription.Trim());
+                        file.WriteLine(RootCauseCount.ToString() + ". " + rootCauseObj.ndfRootCauseInfoObj.pwszDescription?.Trim());
                     }
                     else
                     {
@@ -773,14 +774,16 @@ namespace NorlaFen.Models
                     }
                     file.WriteLine("-------------------------------------------------------------------------------------\r\n");
                 }
-                // Close is only reached on success. An exception above leaves the writer unclosed
-                // until it is finalized.
                 file.Close();
             }
             catch (Exception ex)
             {
                 if (DebugLog.IsDebug)
                     DebugLog.LogDebugMessage("Exception in LogDiagnosticData: " + ex.Message);
+            }
+            finally
+            {
+                file?.Close();
             }
             // Returns the log file path even if writing threw. Callers cannot tell a failed write
             // from a successful one.

@@ -69,7 +69,10 @@ namespace NorlaFen.Models
                 // of 12 or fewer characters get only the "d" property.
                 diagCodeFullProperty.Index = Math.Max(Interlocked.Increment(ref pPropertyCount), pPropertyCount - 1);
                 diagCodeFullProperty.Type = "p";
-                sessionReportingData.addProperty(diagCodeFullProperty);
+                if (sessionReportingData != null)
+                {
+                    sessionReportingData.addProperty(diagCodeFullProperty);
+                }
             }
             
 

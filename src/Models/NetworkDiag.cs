@@ -448,6 +448,8 @@ namespace NorlaFen.Models
         //---------------------------------------------------------------------------------------------------------------------------
         private Wlan.WlanConnectionAttributes GetCurrentWirelessConnection()
         {
+            if (_wifi is null)
+                return default(Wlan.WlanConnectionAttributes);
             if (HP.SupportFramework.Common.Utilities.DebugLog.IsDebug)
                 HP.SupportFramework.Common.Utilities.DebugLog.LogDebugMessage("In GetCurrentWirelessConnection: enumerating wireless interfaces: total: " + _wifi.Interfaces.Length.ToString());
             Wlan.WlanConnectionAttributes connectionAttributes = default(Wlan.WlanConnectionAttributes);
@@ -944,6 +946,7 @@ namespace NorlaFen.Models
                                     if (HP.SupportFramework.Common.Utilities.DebugLog.IsDebug)
                                         HP.SupportFramework.Common.Utilities.DebugLog.LogDebugMessage("Setting UrlTest to success under HKCU");
                                     regKeyly.SetValue("UrlTest", "Success");
+                                    regKeyly.Close();
                                 }
                                 if (HP.SupportFramework.Common.Utilities.DebugLog.IsDebug)
                                     HP.SupportFramework.Common.Utilities.DebugLog.LogDebugMessage("Looking for internetregistry");
@@ -957,8 +960,10 @@ namespace NorlaFen.Models
                                         if (HP.SupportFramework.Common.Utilities.DebugLog.IsDebug)
                                             HP.SupportFramework.Common.Utilities.DebugLog.LogDebugMessage("Setting UrlTest to success under InternetRegistry");
                                         regKeyly.SetValue("UrlTest", "Success");
+                                        regKeyly.Close();
                                     }
                                 }
+                                hkcu.Close();
                             }
                             catch (Exception ex)
                             {
@@ -1286,6 +1291,7 @@ namespace NorlaFen.Models
         private bool IsAdapterDisabled(string adapterId)
         {
             ManagementObjectSearcher objOBR = new ManagementObjectSearcher(new SelectQuery("Win32_NetworkAdapter", "GUID='" + EscapeWqlValue(adapterId) + "'"));
+            _win32_NetworkAdapterObj = null;
             foreach (ManagementObject info in objOBR.Get())
             {
                 _win32_NetworkAdapterObj = info;
@@ -1765,6 +1771,8 @@ namespace NorlaFen.Models
                                             }
                                         }
                                     }
+                                    if (isRepairApplicable && _isInternetConnected)
+                                        break;
                                 }
                                 if (!isRepairApplicable)
                                     break;

@@ -191,6 +191,10 @@ namespace NorlaFen.Models
             {
                 if (DebugLog.IsDebug) DebugLog.LogDebugMessage("ReportUsageToIIS exception: " + e.Message);
             }
+            finally
+            {
+                key?.Close();
+            }
         }
     }
 }

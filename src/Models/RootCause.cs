@@ -276,10 +276,10 @@ namespace NorlaFen.Models
             get
             {
                 string strVal = "";
-                // With no HP title, the NDF description is used and must not be null. UseMSTitle
-                // prefers the NDF text but falls back to the HP title.
+                // With no HP title, the NDF description is used, and without either only the code
+                // shows. UseMSTitle prefers the NDF text but falls back to the HP title.
                 if (this.HPTitle == null)
-                    strVal = this.ndfRootCauseInfoObj.pwszDescription.Trim();
+                    strVal = this.ndfRootCauseInfoObj.pwszDescription?.Trim();
                 else
                 {
                     if (this.UseMSTitle)
