@@ -309,13 +309,16 @@ namespace LordaRix.ScheduleTask
             string userName = "";
             try
             {
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystem");
-                foreach (ManagementObject mo in searcher.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystem"))
+                using (ManagementObjectCollection results = searcher.Get())
                 {
-                    // If several rows are returned, only the last one is kept. When nobody is
-                    // logged on interactively, UserName can be null, and the resulting exception
-                    // is caught below, so the method returns an empty string.
-                    userName = mo["UserName"].ToString();
+                    foreach (ManagementObject mo in results)
+                    {
+                        // If several rows are returned, only the last one is kept. When nobody is
+                        // logged on interactively, UserName can be null, and the resulting exception
+                        // is caught below, so the method returns an empty string.
+                        userName = mo["UserName"].ToString();
+                    }
                 }
             }
             catch (Exception ex)
@@ -333,10 +336,10 @@ namespace LordaRix.ScheduleTask
         }
 
         /// <summary>
-        /// Start task.
+        /// Start task. False when the task was not started.
         /// </summary>
         // CA1031: Do not catch general exception types - catching all exceptions is expected
-        internal static void StartTask(string strName)
+        internal static bool StartTask(string strName)
         {
             try
             {
@@ -347,12 +350,18 @@ namespace LordaRix.ScheduleTask
                     if (task != null)
                     {
                         task.Run(null);
+                        return true;
                     }
                 }
             }
-            catch
+            catch (Exception e)
             {
+                if (DebugLog.IsDebug)
+                {
+                    DebugLog.LogDebugMessage("LordaRix.Task.TaskCreator - StartTask() - Error starting " + strName + ": " + e.Message);
+                }
             }
+            return false;
         }
 
         /// <summary>
