@@ -173,9 +173,8 @@ namespace NorlaFen.ViewModels
             {
                 foreach (NorlaFen.Models.Repair repair in RootCauseObject.Repairs)
                 {
-                    // Unlike AutoRepairs, applicability is not tested, so this can be true while
-                    // that list is empty.
-                    if (repair.RepairType == NorlaFen.Models.ActionType.Auto && repair.RepairAttempted)
+                    // The same test as AutoRepairs, so the panel shows only when that list has items.
+                    if (repair.RepairType == NorlaFen.Models.ActionType.Auto && repair.RepairApplicable && repair.RepairAttempted)
                     {
                         return true;
                     }
@@ -386,9 +385,12 @@ namespace NorlaFen.ViewModels
             {
                 System.Diagnostics.Process.Start(strCommandLine, TmpResource.Arguments);
             }
-            catch (Exception)
+            catch (Exception x)
             {
-
+                if (DebugLog.IsDebug)
+                {
+                    DebugLog.LogDebugMessage("LaunchResource exception: " + x.Message, DebugLog.IndentType.None);
+                }
             }
         }
     }

@@ -75,7 +75,7 @@ namespace NorlaFen.ViewModels
 		/// the "_win10" page. The same name is used both to test whether the file exists and to
 		/// open it.
 		/// </summary>
-		private string connectToNwFile = "Cnct2nw" + (Environment.OSVersion.Version.Major == 10 ? "_win10" : (Environment.OSVersion.ToString().StartsWith("6.2") ? "_win8" : "")) + ".html";
+		private string connectToNwFile = "Cnct2nw" + (Environment.OSVersion.Version.Major == 10 ? "_win10" : (Environment.OSVersion.Version.ToString().StartsWith("6.2") ? "_win8" : "")) + ".html";
 		private string manageWirelessFile = Environment.OSVersion.Version.Major == 10 ? "mngwcn_win10.html" : "mngwcn.html";
 		private string resetRouterModemFile = "pwrcycleMdm.html";
 		private string contactISPFile = ("contactISP" + ".html");

@@ -70,7 +70,7 @@ namespace NorlaFen.ViewModels
                     testData.Add(wiFiRC.HPTitle, wiFiRC);
                     return testData;
                 }
-                return CommonUtils.NetworkCheckObj != null ? CommonUtils.NetworkCheckObj.RootCauses : null;
+                return CommonUtils.NetworkCheckObj != null ? CommonUtils.NetworkCheckObj.RootCauses : testData;
             }
         }
 
@@ -105,8 +105,7 @@ namespace NorlaFen.ViewModels
         }
 
         /// <summary>
-        /// Unlike the other properties this reads NetworkCheckObj without a null check when
-        /// RepairsExhausted is false and the machine is offline, so it relies on a scan having run.
+        /// False with no scan object, as for the sample list, which has repairs left to try.
         /// </summary>
         public bool ShowContactHP
         {
@@ -114,7 +113,7 @@ namespace NorlaFen.ViewModels
             {
                 // Support is offered when every repair was tried and the machine is still offline,
                 // or when it is offline and no root cause was found to repair.
-                return RepairsExhausted || (!IsInternetConnected && CommonUtils.NetworkCheckObj.RootCauses.Count == 0) ? true : false;
+                return RepairsExhausted || (!IsInternetConnected && CommonUtils.NetworkCheckObj != null && CommonUtils.NetworkCheckObj.RootCauses.Count == 0) ? true : false;
             }
         }
 
@@ -135,7 +134,7 @@ namespace NorlaFen.ViewModels
         {
             get
             {
-                if (ShowRootCauses)
+                if (ShowRootCauses && CommonUtils.NetworkCheckObj != null)
                 {
                     bool isExhausted = true;
 
@@ -253,8 +252,12 @@ namespace NorlaFen.ViewModels
             {
                 Navigator.NavigateToUserControl(CommonUtils.GetActionsPage());
             }
-            catch (Exception)
+            catch (Exception x)
             {
+                if (DebugLog.IsDebug)
+                {
+                    DebugLog.LogDebugMessage("ShowActions exception: " + x.Message, DebugLog.IndentType.None);
+                }
             }
         }
 
@@ -269,8 +272,12 @@ namespace NorlaFen.ViewModels
             {
                 Navigator.NavigateToUserControl(CommonUtils.GetNetworkInfoPage());
             }
-            catch (Exception)
+            catch (Exception x)
             {
+                if (DebugLog.IsDebug)
+                {
+                    DebugLog.LogDebugMessage("NetworkInfo exception: " + x.Message, DebugLog.IndentType.None);
+                }
             }
         }
 
@@ -295,8 +302,12 @@ namespace NorlaFen.ViewModels
                     System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo { FileName = "hpx://support/device", UseShellExecute = true });
                 }
             }
-            catch (Exception)
+            catch (Exception x)
             {
+                if (DebugLog.IsDebug)
+                {
+                    DebugLog.LogDebugMessage("ContactSupport exception: " + x.Message, DebugLog.IndentType.None);
+                }
             }
         }
     }

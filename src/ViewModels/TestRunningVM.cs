@@ -114,8 +114,8 @@ namespace NorlaFen.ViewModels
 
                 }
                 // Handlers are attached before SetRepairToAttempt and RunScan, so no scan event is
-                // missed. An existing scan object is reused, so a repeat visit adds handlers
-                // again.
+                // missed. An existing scan object is reused, so they are detached again when the
+                // scan completes.
                 CommonUtils.NetworkCheckObj.OnRepairBegin += new NetworkDiag.OnRepairBeginEventHandler(NetworkCheck_OnRepairInit);
                 CommonUtils.NetworkCheckObj.OnRepairEnd += new NetworkDiag.OnRepairEndEventHandler(NetworkCheck_OnRepairEnd);
                 CommonUtils.NetworkCheckObj.OnDiagnoseBegin += new NetworkDiag.OnDiagnoseBeginEventHandler(NetworkCheck_OnDiagInit);
@@ -289,12 +289,15 @@ namespace NorlaFen.ViewModels
             }
             DiagSteps[DiagSteps.Count - 1].Status = DiagStatus.Succeeded;
             addDiagStep(Translations.Instance.GetTranslationFromKey("NC_DiagRunning_Repair") + "\r\n" + repairDesc, DiagStatus.InProgress, true, repairCost);
-            // This handler also starts a timer after addDiagStep, which already starts one for a
-            // repairing step. Only the latest is kept in dispatcherTimerObj.
-            dispatcherTimerObj = new DispatcherTimer();
-            dispatcherTimerObj.Interval = new TimeSpan(0, 0, 1);
-            dispatcherTimerObj.Tick += new EventHandler(OnDispatchTimer);
-            dispatcherTimerObj.Start();
+            // addDiagStep already starts a timer for a repairing step. Another one starts here only
+            // when none is running, so the timer tracked in dispatcherTimerObj is the one stopped.
+            if (dispatcherTimerObj == null)
+            {
+                dispatcherTimerObj = new DispatcherTimer();
+                dispatcherTimerObj.Interval = new TimeSpan(0, 0, 1);
+                dispatcherTimerObj.Tick += new EventHandler(OnDispatchTimer);
+                dispatcherTimerObj.Start();
+            }
         }
 
         private void NetworkCheck_OnRepairEnd(bool isRepairSuccess)
@@ -310,6 +313,13 @@ namespace NorlaFen.ViewModels
         DispatcherTimer dispatcherTimerObjForFinish;
         private void networkCheckRunner_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            CommonUtils.NetworkCheckObj.OnRepairBegin -= new NetworkDiag.OnRepairBeginEventHandler(NetworkCheck_OnRepairInit);
+            CommonUtils.NetworkCheckObj.OnRepairEnd -= new NetworkDiag.OnRepairEndEventHandler(NetworkCheck_OnRepairEnd);
+            CommonUtils.NetworkCheckObj.OnDiagnoseBegin -= new NetworkDiag.OnDiagnoseBeginEventHandler(NetworkCheck_OnDiagInit);
+            CommonUtils.NetworkCheckObj.OnDiagnoseEnd -= new NetworkDiag.OnDiagnoseEndEventHandler(NetworkCheck_OnDiagEnd);
+            CommonUtils.NetworkCheckObj.OnRepairCheck -= new NetworkDiag.OnRepairCheckEventHandler(NetworkCheck_OnRepairCheck);
+            CommonUtils.NetworkCheckObj.OnUpdateStatusBegin -= new NetworkDiag.OnUpdateStatusBeginEventHandler(NetworkCheck_OnUpdateStatusBegin);
+            CommonUtils.NetworkCheckObj.OnUpdateStatusEnd -= new NetworkDiag.OnUpdateStatusEndEventHandler(NetworkCheck_OnUpdateStatusEnd);
             // A two-second pause keeps the final step status visible before moving to the results
             // page.
             dispatcherTimerObjForFinish = new DispatcherTimer();
@@ -340,8 +350,9 @@ namespace NorlaFen.ViewModels
                     {
                         // 0 means connected and 1 means not connected. LastRun is stored as UTC in
                         // ISO 8601 form.
-                        myKey.CreateSubKey("NorlaFen").SetValue("OverallResult", CommonUtils.NetworkCheckObj.IsConnected ? 0 : 1);
-                        myKey.CreateSubKey("NorlaFen").SetValue("LastRun", DateTime.Now.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ"));
+                        using (RegistryKey subKey = myKey.CreateSubKey("NorlaFen")) subKey.SetValue("OverallResult", CommonUtils.NetworkCheckObj.IsConnected ? 0 : 1);
+                        using (RegistryKey subKey = myKey.CreateSubKey("NorlaFen")) subKey.SetValue("LastRun", DateTime.Now.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ"));
+                        myKey.Close();
                     }
                 }
             }

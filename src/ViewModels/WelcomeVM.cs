@@ -129,7 +129,10 @@ namespace NorlaFen.ViewModels
                 {
                     myKey = Registry.CurrentUser.OpenSubKey(@"Software\IXVEVO\HPX\" + CommonUtils.AppName, false);
                 }
-                return myKey == null ? false : !Convert.ToBoolean(myKey.GetValue("welcome", "True"));
+                using (myKey)
+                {
+                    return myKey == null ? false : !Convert.ToBoolean(myKey.GetValue("welcome", "True"));
+                }
             }
             set
             {
@@ -152,6 +155,7 @@ namespace NorlaFen.ViewModels
                     }
                     // The negated value is stored, keeping the registry meaning "show welcome".
                     myKey.SetValue("welcome", !value);
+                    myKey.Close();
                     if (DebugLog.IsDebug)
                     {
                         DebugLog.LogDebugMessage("HPNC:: IsHideWelcome: set value to: " + value.ToString(), DebugLog.IndentType.None);
