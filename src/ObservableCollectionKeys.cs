@@ -33,13 +33,13 @@ namespace NorlaFen
         }
         private void addItem(T value)
         {
-            addItemDelegate addDelegate = addDiagStepDelegateSub;
+            addItemDelegate addDelegate = addItemDelegateSub;
             // Invoke blocks until the UI thread has added the item, so keyed adds from a worker
             // thread reach the bound list in order.
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, addDelegate, value);
         }
         private delegate void addItemDelegate(T value);
-        private void addDiagStepDelegateSub(T value)
+        private void addItemDelegateSub(T value)
         {
             Add(value);
         }

@@ -584,7 +584,7 @@ namespace NorlaFen.Models
                         // characters sent as diagnostic info are the leading "xxxxxxxx-xxx" part.
                         string tmpGUID = rootCauseObj.ndfRootCauseInfoObj.rootCauseID.ToString().Substring(1);
                         tmpGUID = tmpGUID.Substring(0, (tmpGUID.Length - 1));
-                        Report.Instance.AddMastiffError(tmpGUID);
+                        Report.Instance.AddErrorInfo(tmpGUID);
                         Report.Instance.AddDiagnosticInfo(tmpGUID.Substring(0, 12));
                     }
                     else
@@ -603,7 +603,7 @@ namespace NorlaFen.Models
         /// False until the first write, so the first log of each process run overwrites the file
         /// and every later session in the same run is appended.
         /// </summary>
-        private static bool static_LogDiagnosticData_appendToLog;
+        private static bool appendToDiagnosticLog;
 
         public static string LogDiagnosticData()
         {
@@ -629,8 +629,8 @@ namespace NorlaFen.Models
             {
                 // The flag is set straight after the file opens. If writing fails partway, later
                 // calls still append instead of overwriting.
-                file = new System.IO.StreamWriter(logPath, static_LogDiagnosticData_appendToLog);
-                static_LogDiagnosticData_appendToLog = true;
+                file = new System.IO.StreamWriter(logPath, appendToDiagnosticLog);
+                appendToDiagnosticLog = true;
                 int RootCauseCount = 0;
                 file.WriteLine("NorlaFen v" + Assembly.GetExecutingAssembly().GetName().Version.ToString() + " Diagnostic session log (" + DateAndTime.Now + ")" );
                 file.WriteLine("======================================================================");

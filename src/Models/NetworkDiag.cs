@@ -940,13 +940,13 @@ namespace NorlaFen.Models
                             IsUrlTestSuccess = true;
                             try
                             {
-                                Microsoft.Win32.RegistryKey regKeyly = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(_networkCheckRegistryPath, true);
-                                if (regKeyly != null)
+                                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(_networkCheckRegistryPath, true);
+                                if (regKey != null)
                                 {
                                     if (HP.SupportFramework.Common.Utilities.DebugLog.IsDebug)
                                         HP.SupportFramework.Common.Utilities.DebugLog.LogDebugMessage("Setting UrlTest to success under HKCU");
-                                    regKeyly.SetValue("UrlTest", "Success");
-                                    regKeyly.Close();
+                                    regKey.SetValue("UrlTest", "Success");
+                                    regKey.Close();
                                 }
                                 if (HP.SupportFramework.Common.Utilities.DebugLog.IsDebug)
                                     HP.SupportFramework.Common.Utilities.DebugLog.LogDebugMessage("Looking for internetregistry");
@@ -954,13 +954,13 @@ namespace NorlaFen.Models
                                 RegistryKey hkcu = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(internetRegistryPath, false);
                                 foreach (string subKeyName in hkcu.GetSubKeyNames())
                                 {
-                                    regKeyly = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(internetRegistryPath + subKeyName + @"\" + _networkCheckRegistryPath, true);
-                                    if (regKeyly != null)
+                                    regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(internetRegistryPath + subKeyName + @"\" + _networkCheckRegistryPath, true);
+                                    if (regKey != null)
                                     {
                                         if (HP.SupportFramework.Common.Utilities.DebugLog.IsDebug)
                                             HP.SupportFramework.Common.Utilities.DebugLog.LogDebugMessage("Setting UrlTest to success under InternetRegistry");
-                                        regKeyly.SetValue("UrlTest", "Success");
-                                        regKeyly.Close();
+                                        regKey.SetValue("UrlTest", "Success");
+                                        regKey.Close();
                                     }
                                 }
                                 hkcu.Close();
@@ -1290,9 +1290,9 @@ namespace NorlaFen.Models
         //---------------------------------------------------------------------------------------------------------------------------
         private bool IsAdapterDisabled(string adapterId)
         {
-            ManagementObjectSearcher objOBR = new ManagementObjectSearcher(new SelectQuery("Win32_NetworkAdapter", "GUID='" + EscapeWqlValue(adapterId) + "'"));
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(new SelectQuery("Win32_NetworkAdapter", "GUID='" + EscapeWqlValue(adapterId) + "'"));
             _win32_NetworkAdapterObj = null;
-            foreach (ManagementObject info in objOBR.Get())
+            foreach (ManagementObject info in searcher.Get())
             {
                 _win32_NetworkAdapterObj = info;
                 if (Convert.ToInt32(_win32_NetworkAdapterObj["NetConnectionStatus"]) == 0)
@@ -1323,8 +1323,8 @@ namespace NorlaFen.Models
         //---------------------------------------------------------------------------------------------------------------------------
         private bool IsDHCPEnabled(string adapterId)
         {
-            ManagementObjectSearcher objOBR = new ManagementObjectSearcher(new SelectQuery("Win32_NetworkAdapterConfiguration", "SettingID='" + EscapeWqlValue(adapterId) + "'"));
-            foreach (ManagementObject info in objOBR.Get())
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(new SelectQuery("Win32_NetworkAdapterConfiguration", "SettingID='" + EscapeWqlValue(adapterId) + "'"));
+            foreach (ManagementObject info in searcher.Get())
             {
                 _win32_NetworkAdapterConfigurationObj = info;
                 if ((bool)_win32_NetworkAdapterConfigurationObj["DHCPEnabled"])

@@ -98,7 +98,7 @@ namespace NorlaFen.Models
             }
         }
 
-        public void AddMastiffError(string errorCode)
+        public void AddErrorInfo(string errorCode)
         {
             try
             {

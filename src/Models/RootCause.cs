@@ -27,8 +27,8 @@ namespace NorlaFen.Models
         /// </summary>
         /// <param name="ndfRootCauseIndexRef">Root Cause Id</param>
         /// <param name="ndfRootCauseInfoObjRef">Root Cause Info Reference</param>
-        /// <param name="simlateResultCode">Result code to simulate</param>
-        public RootCause(int ndfRootCauseIndexRef, ref RootCauseInfo ndfRootCauseInfoObjRef, ref XmlDocument HPResolutionXMLDoc, string simlateResultCode = "")
+        /// <param name="simulateResultCode">Result code to simulate</param>
+        public RootCause(int ndfRootCauseIndexRef, ref RootCauseInfo ndfRootCauseInfoObjRef, ref XmlDocument HPResolutionXMLDoc, string simulateResultCode = "")
         {
             this.ndfRootCauseIndex = ndfRootCauseIndexRef;
             this.ndfRootCauseInfoObj = ndfRootCauseInfoObjRef;
@@ -38,12 +38,12 @@ namespace NorlaFen.Models
             // A simulated result code selects the XML entry by ResultCode. Otherwise the entry is
             // matched on NDFGUID, and XPath translate lowercases it so the comparison ignores case
             // against the lowercased GUID.
-            if (!string.IsNullOrEmpty(simlateResultCode))
+            if (!string.IsNullOrEmpty(simulateResultCode))
             {
                 if (HPResolutionXMLDoc != null)
                 {
                     HPResolutionNode = HPResolutionXMLDoc.DocumentElement.SelectSingleNode(
-                        string.Format(@"CausesAndResolutions/CausesAndResolutionEntry[ResultCode='{0}']", simlateResultCode));
+                        string.Format(@"CausesAndResolutions/CausesAndResolutionEntry[ResultCode='{0}']", simulateResultCode));
                 }
             }
             else

@@ -502,7 +502,7 @@ namespace NorlaFen.ViewModels
 
 		public NetworkStatusVM()
 		{
-			this.connnectToNetworkCommand = new RelayCommand(new Action<object>(ConnnectToNetwork));
+			this.connnectToNetworkCommand = new RelayCommand(new Action<object>(ConnectToNetwork));
 			this.adapterSettingsCommand = new RelayCommand(new Action<object>(AdapterSettings));
 			this.manageWirelessCommand = new RelayCommand(new Action<object>(ManageWireless));
 			this.changeFirewallCommand = new RelayCommand(new Action<object>(ChangeFirewall));
@@ -520,7 +520,7 @@ namespace NorlaFen.ViewModels
 
 		#region Commands
 
-		public void ConnnectToNetwork(object param)
+		public void ConnectToNetwork(object param)
 		{
 			if (DebugLog.IsDebug)
 			{

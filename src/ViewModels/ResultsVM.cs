@@ -66,8 +66,8 @@ namespace NorlaFen.ViewModels
                 if (CommonUtils.NetworkCheckObj == null && testData == null)
                 {
                     testData = new ObservableCollectionKeys<RootCause>();
-                    RootCause wiFiRC = CommonUtils.CreateTestRootCause();
-                    testData.Add(wiFiRC.HPTitle, wiFiRC);
+                    RootCause testRootCause = CommonUtils.CreateTestRootCause();
+                    testData.Add(testRootCause.HPTitle, testRootCause);
                     return testData;
                 }
                 return CommonUtils.NetworkCheckObj != null ? CommonUtils.NetworkCheckObj.RootCauses : testData;
