@@ -301,8 +301,6 @@ namespace NorlaFen.Models
             // Define a BitmapImage object named bi.
             var bi = new BitmapImage();
 
-            // Define a new BitmapImage object
-            bi = new BitmapImage();
             // BeginInit(), EndInit(), and the UriSource method are used to set the properties of the BitmapImage object such as the image file path.
             bi.BeginInit();
             bi.UriSource = new Uri(src, UriKind.RelativeOrAbsolute);
@@ -409,7 +407,7 @@ namespace NorlaFen.Models
         /// </summary>
         public static TestRunning GetTestRunningPage(bool resetCauses = false)
         {
-            if (resetCauses == true)
+            if (resetCauses)
             {
                 NetworkCheckObj.ResetCauses();
                 SelectedRootCause = null;
@@ -792,7 +790,7 @@ namespace NorlaFen.Models
 
         private static string GetNDFRepairDetails(NDFInterface.RepairInfoEx ndfRepairInfoExObj)
         {
-            return "" + "\t\t\t\tGUID: " + ndfRepairInfoExObj.repair.guid.ToString() + "\r\n"
+            return "\t\t\t\tGUID: " + ndfRepairInfoExObj.repair.guid.ToString() + "\r\n"
             + "\t\t\t\tcost: " + ndfRepairInfoExObj.repair.cost.ToString() + "\r\n"
             + "\t\t\t\tflags: " + ndfRepairInfoExObj.repair.flags.ToString() + "\r\n"
             + "\t\t\t\tpwszClassName: " + ndfRepairInfoExObj.repair.pwszClassName + "\r\n"
@@ -914,12 +912,11 @@ namespace NorlaFen.Models
 
             // queryInterface for IDispatch from shell view object, this will be running in Explore.exe we have to use IDispatch to 
             //pass our instruction
-            Guid IID_IDispatch_ = IID_IDispatch;
             // Asks the desktop's active shell view for its background object as IDispatch. That
             // object is hosted by the shell process, so what it launches starts with the shell's
             // token and not with this process's token. SVGIO_BACKGROUND (0) selects the view's
             // background, not the selected items.
-            object disp_ShellView = browser.QueryActiveShellView().GetItemObject(SVGIO_BACKGROUND, ref IID_IDispatch_);
+            object disp_ShellView = browser.QueryActiveShellView().GetItemObject(SVGIO_BACKGROUND, ref IID_IDispatch);
             //Interface IShellDispatch2 includes the ShellExecute                                
             IShellDispatch2 shellAppObject = (IShellDispatch2)((IShellFolderViewDual)disp_ShellView).Application;
             //filling necessary parameters for ShellExecute method.

@@ -418,14 +418,12 @@ namespace NorlaFen.Models
             return str;
         }
         //---------------------------------------------------------------------------------------------------------------------------
-        private dynamic GetMacAddress(string remoteIP)
+        private string GetMacAddress(string remoteIP)
         {
             try
             {
-                IPAddress remoteAddr = default(IPAddress);
-                remoteAddr = System.Net.IPAddress.Parse(remoteIP);
+                IPAddress remoteAddr = System.Net.IPAddress.Parse(remoteIP);
                 byte[] pMacAddr = new byte[6];
-                Int32 hexa = BitConverter.ToInt32(remoteAddr.GetAddressBytes(), 0);
                 int len = pMacAddr.Length;
                 int retValue = SendARP(BitConverter.ToInt32(remoteAddr.GetAddressBytes(), 0), 0, pMacAddr, ref len);
 
@@ -483,14 +481,12 @@ namespace NorlaFen.Models
                 return;
             try
             {
-                _wirelessNetworks = null;
                 _wirelessNetworks = new Collection();
                 string connectedSSID = GetCurrentWirelessConnection().profileName;
                 foreach (WlanClient.WlanInterface wifiInterface in _wifi.Interfaces)
                 {
-                    foreach (var network in wifiInterface.GetAvailableNetworkList(Wlan.WlanGetAvailableNetworkFlags.IncludeAllAdhocProfiles))
+                    foreach (var availableNetwork in wifiInterface.GetAvailableNetworkList(Wlan.WlanGetAvailableNetworkFlags.IncludeAllAdhocProfiles))
                     {
-                        var availableNetwork = network;
                         string wifiSSID = System.Text.Encoding.UTF8.GetString(availableNetwork.dot11Ssid.SSID, 0, (int)availableNetwork.dot11Ssid.SSIDLength);
                         if (!String.IsNullOrEmpty(wifiSSID) && !_wirelessNetworks.Contains(wifiSSID))
                         {
@@ -789,7 +785,7 @@ namespace NorlaFen.Models
                         {
                             if (!String.IsNullOrEmpty(tmpStr))
                                 tmpStr += ":";
-                            tmpStr += (phyAddr.ToString("X2"));;
+                            tmpStr += (phyAddr.ToString("X2"));
                         }
                     }
                 }
@@ -818,7 +814,7 @@ namespace NorlaFen.Models
                 }
                 else
                 {
-                    var mac = Convert.ToString(GetMacAddress(_gatewayIPAddress));
+                    string mac = GetMacAddress(_gatewayIPAddress);
                     if (mac == "00:00:00:00:00:00")
                     {
                         _routerMac = "";
@@ -1112,8 +1108,7 @@ namespace NorlaFen.Models
             {
                 try
                 {
-                    Uri url;
-                    url = new Uri(networkCheckASP);
+                    Uri url = new Uri(networkCheckASP);
                 }
                 catch (Exception ex)
                 {
@@ -1538,11 +1533,11 @@ namespace NorlaFen.Models
             else    // NDF repair
             {
                 if (OnRepairBegin != null)
-                    OnRepairBegin(repairObjToRun.NdfRepairInfoObj.repair.pwszDescription, (int)repairObjToRun.NdfRepairInfoObj.repair.cost);
+                    OnRepairBegin(repairObjToRun.NdfRepairInfoObj.repair.pwszDescription, repairObjToRun.NdfRepairInfoObj.repair.cost);
                 if (HP.SupportFramework.Common.Security.Validation.VerifyHPSignature(AppDomain.CurrentDomain.BaseDirectory + "HPNDFInterface.dll") && doRealRepair)
                     isRepairSuccess = NDFInterface.RepairIncident(repairObjToRun.RootCauseObj.ndfRootCauseIndex, repairObjToRun.NdfRepairIndex);
                 else
-                    isRepairSuccess = SimulatedRepair((int)repairObjToRun.NdfRepairInfoObj.repair.cost);
+                    isRepairSuccess = SimulatedRepair(repairObjToRun.NdfRepairInfoObj.repair.cost);
                 System.Threading.Thread.Sleep(3000);
                 if (OnRepairEnd != null)
                     OnRepairEnd(isRepairSuccess);

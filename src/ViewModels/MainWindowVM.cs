@@ -244,7 +244,7 @@ namespace NorlaFen.ViewModels
         {
             // Overlay should be hidden otherwise.
             _overlayvisible = new WelcomeVM().IsHideWelcome? Visibility.Collapsed: Visibility.Visible;
-            CloseApp = new RelayCommand(HandleAppExit); ;
+            CloseApp = new RelayCommand(HandleAppExit);
             DispAboutCommand = new RelayCommand(HandleAboutCommand);
             FeedbackCommand = new RelayCommand(HandleFeedbackCommand);
 
@@ -291,15 +291,12 @@ namespace NorlaFen.ViewModels
         /// <param name="sender">not used</param>
         public void HandleAboutCommand(object sender)
         {            
-            string xmlviewerPath = "";
-            string args = "";
-
-            xmlviewerPath = HPSACommon.HPSFViewerPath;
+            string xmlviewerPath = HPSACommon.HPSFViewerPath;
 
             string locale = SupportAssistantCommon.UILanguage;
             // Viewer arguments: topic name, the quoted localized HTML folder, then the resource
             // name and version.
-            args = "NorlaFen_FAQ \"" + CommonUtils.AppPath + "\\Resources\\HTML\\" + locale + "\" ResourceName=" + CommonUtils.AppName + " version=" + CommonUtils.AppVersion;
+            string args = "NorlaFen_FAQ \"" + CommonUtils.AppPath + "\\Resources\\HTML\\" + locale + "\" ResourceName=" + CommonUtils.AppName + " version=" + CommonUtils.AppVersion;
 
             if (DebugLog.IsDebug)
             {

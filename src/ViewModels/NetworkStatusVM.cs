@@ -78,7 +78,7 @@ namespace NorlaFen.ViewModels
 		private string connectToNwFile = "Cnct2nw" + (Environment.OSVersion.Version.Major == 10 ? "_win10" : (Environment.OSVersion.Version.ToString().StartsWith("6.2") ? "_win8" : "")) + ".html";
 		private string manageWirelessFile = Environment.OSVersion.Version.Major == 10 ? "mngwcn_win10.html" : "mngwcn.html";
 		private string resetRouterModemFile = "pwrcycleMdm.html";
-		private string contactISPFile = ("contactISP" + ".html");
+		private string contactISPFile = "contactISP.html";
 		#endregion
 
 		#region Field Values
@@ -502,16 +502,16 @@ namespace NorlaFen.ViewModels
 
 		public NetworkStatusVM()
 		{
-			this.connnectToNetworkCommand = new RelayCommand(new Action<object>(ConnectToNetwork));
-			this.adapterSettingsCommand = new RelayCommand(new Action<object>(AdapterSettings));
-			this.manageWirelessCommand = new RelayCommand(new Action<object>(ManageWireless));
-			this.changeFirewallCommand = new RelayCommand(new Action<object>(ChangeFirewall));
-			this.windowsWNSCCommand = new RelayCommand(new Action<object>(WindowsWNSC));
-			this.configureRouterCommand = new RelayCommand(new Action<object>(ConfigureRouter));
-			this.resetRouterModemCommand = new RelayCommand(new Action<object>(ResetRouterModem));
-			this.contactRouterCompanyCommand = new RelayCommand(new Action<object>(ContactRouterCompany));
-			this.testURLCommand = new RelayCommand(new Action<object>(TestURL));
-			this.contactISPCommand = new RelayCommand(new Action<object>(ContactISP));
+			this.connnectToNetworkCommand = new RelayCommand(ConnectToNetwork);
+			this.adapterSettingsCommand = new RelayCommand(AdapterSettings);
+			this.manageWirelessCommand = new RelayCommand(ManageWireless);
+			this.changeFirewallCommand = new RelayCommand(ChangeFirewall);
+			this.windowsWNSCCommand = new RelayCommand(WindowsWNSC);
+			this.configureRouterCommand = new RelayCommand(ConfigureRouter);
+			this.resetRouterModemCommand = new RelayCommand(ResetRouterModem);
+			this.contactRouterCompanyCommand = new RelayCommand(ContactRouterCompany);
+			this.testURLCommand = new RelayCommand(TestURL);
+			this.contactISPCommand = new RelayCommand(ContactISP);
 			// The list starts with one entry, and that entry is selected, so the test can run
 			// before anything is typed.
 			this.TestUrls.Add("www.vendor-site.example", "www.vendor-site.example");
@@ -545,7 +545,7 @@ namespace NorlaFen.ViewModels
 			{
 				Process.Start(Path.Combine(Environment.SystemDirectory, "ncpa.cpl"));
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
 				//exception while starting process. Just go back.
 			}
@@ -579,7 +579,7 @@ namespace NorlaFen.ViewModels
 				p.StartInfo.UseShellExecute = true; //just in case
 				p.Start();
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
 				//exception while starting process. Just go back.
 			}
@@ -658,7 +658,7 @@ namespace NorlaFen.ViewModels
 				// handles it. Any failure is ignored.
 				Process.Start(CommonUtils.NetworkCheckObj.RouterSupportURL);
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
 				//exception while starting process. Just go back.
 			}
@@ -733,7 +733,7 @@ namespace NorlaFen.ViewModels
 				MessageBox.Show(URLTestResult, Translations.Instance.GetTranslationFromKey("NC_AppTitle"), MessageBoxButton.OK, resultImg);
 				IsURLTestReady = true;
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
 			}
 

@@ -113,7 +113,7 @@ namespace NorlaFen.ViewModels
             {
                 // Support is offered when every repair was tried and the machine is still offline,
                 // or when it is offline and no root cause was found to repair.
-                return RepairsExhausted || (!IsInternetConnected && CommonUtils.NetworkCheckObj != null && CommonUtils.NetworkCheckObj.RootCauses.Count == 0) ? true : false;
+                return RepairsExhausted || (!IsInternetConnected && CommonUtils.NetworkCheckObj != null && CommonUtils.NetworkCheckObj.RootCauses.Count == 0);
             }
         }
 
@@ -121,7 +121,7 @@ namespace NorlaFen.ViewModels
         {
             get
             {
-                return CommonUtils.NetworkCheckObj != null && CommonUtils.NetworkCheckObj.IsConnected ? true : false;
+                return CommonUtils.NetworkCheckObj != null && CommonUtils.NetworkCheckObj.IsConnected;
             }
         }
 
@@ -217,7 +217,7 @@ namespace NorlaFen.ViewModels
                             string descriptionRaw = Translations.Instance.GetTranslationFromKey("NC_Results_IssuesFound");
                             int index = descriptionRaw.IndexOf("%");
                             int lastIndex = descriptionRaw.IndexOf("%", index + 1);
-                            beforeText = descriptionRaw.Substring(0, descriptionRaw.IndexOf("%"));
+                            beforeText = descriptionRaw.Substring(0, index);
                             descriptionInlines.Add(new Run() { Text = beforeText });
                             Image image = CommonUtils.GetImageFrom("Standard", 20, 0, 0, -6);
 

@@ -131,7 +131,7 @@ namespace NorlaFen.ViewModels
                 }
                 using (myKey)
                 {
-                    return myKey == null ? false : !Convert.ToBoolean(myKey.GetValue("welcome", "True"));
+                    return myKey != null && !Convert.ToBoolean(myKey.GetValue("welcome", "True"));
                 }
             }
             set
@@ -139,7 +139,7 @@ namespace NorlaFen.ViewModels
                 try
                 {
                     RegistryKey myKey;
-                    string myRegPath = string.Empty;
+                    string myRegPath;
                     if (HPSACommon.IsHPSA9OrHigher)
                     {
                         myRegPath = @"Software\IXVEVO\HPSF\" + CommonUtils.AppName;
