@@ -121,9 +121,9 @@ namespace NorlaFen.Models
                 launchPointProperty.Type = "a";
 
                 TimeSpan sessionLength = DateTime.Now  - sessionStartTime;
-                var sessionLengthMinute = String.Format("{0:00}.{1:00}.{2:00}.{3:00}", sessionLength.Days, sessionLength.Hours, sessionLength.Minutes, sessionLength.Seconds);
+                var sessionLengthText = String.Format("{0:00}.{1:00}.{2:00}.{3:00}", sessionLength.Days, sessionLength.Hours, sessionLength.Minutes, sessionLength.Seconds);
                 _Property sessionTimeProperty = new _Property();
-                sessionTimeProperty.Value = sessionLengthMinute;
+                sessionTimeProperty.Value = sessionLengthText;
                 sessionTimeProperty.Index = 4;
                 sessionTimeProperty.Type = "a";
 

@@ -146,7 +146,6 @@ namespace NorlaFen.Models
             if (actionNode != null)
             {
                 string actionDescription = actionName;
-                string repairKey = actionName;
                 XmlNode descriptionNode = actionNode.SelectSingleNode("Description");
                 if (descriptionNode != null)
                 {
@@ -167,7 +166,7 @@ namespace NorlaFen.Models
                 // The key is the name plus the translated description. For example, "Reset" with
                 // the description "Reset Wi-Fi" gives "Reset_Reset Wi-Fi", so the same action with
                 // different interface text counts as separate.
-                repairKey = actionName + "_" + actionDescription;
+                string repairKey = actionName + "_" + actionDescription;
                 if (!this.Repairs.ContainsKey(repairKey) && !RootCause.UniqueHPRepairs.Contains(repairKey))
                 {
                     RepairInfoEx rItemRepair = new RepairInfoEx();
